@@ -267,6 +267,27 @@ namespace Velsavex.DiskMeter {
 
 			return(gp);
 		}
+
+		//---------------------------------
+		// 大きさの再計算
+		//---------------------------------
+		public void Recalculate(int width, int height) {
+			// The dial, radius r + 4, must fit half the width and the 60% of the height above the
+			// centre; its flat lower edge, 0.77 of that radius down, must fit the 40% below.
+			r = (int)Math.Min(width / 2.0, height * 0.4 / 0.77) - 4;
+
+			// Ticks lie along +x and end at r: 10% ticks longest, 1% ticks shortest.
+			rect10 = new Rectangle(r - r / 5, -r / 60 - 1, r / 5, r / 30 + 2);
+			rect5  = new Rectangle(r - r / 8, -r / 80 - 1, r / 8, r / 40 + 2);
+			rect1  = new Rectangle(r - r / 16, -r / 200, r / 16, r / 100 + 1);
+
+			// The needle, also along +x, runs from the centre to just short of the longest ticks.
+			handPath = new GraphicsPath();
+			handPath.AddPolygon(new PointF[] {
+								  new PointF(0.0F, -r / 25.0F),
+								  new PointF(r * 0.75F, 0.0F),
+								  new PointF(0.0F, r / 25.0F)});
+		}
 		public void Save(){
 			// Colours go in as ARGB integers, read back by LoadDiskstate with an int cast.
 			userReg.SetValue("NormalColor",this.NormalColor.ToArgb());
