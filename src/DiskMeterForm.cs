@@ -41,6 +41,7 @@ namespace Velsavex.DiskMeter {
 			// Required for Windows Form Designer support
 			//
 			InitializeComponent();
+			diskMeter = new DiskMeter();
 		}
 
 		/// <summary>
@@ -281,7 +282,6 @@ namespace Velsavex.DiskMeter {
 
 		private void Form1_Load(object sender, System.EventArgs e) {
 			// Stored colours and fill are loaded before the fill menu check is synced to them.
-			diskMeter = new DiskMeter();
 			diskMeter.LoadDiskstate();
 			menuItemFillBack.Checked = diskMeter.FillBack;
 			LoadWindowState();
