@@ -404,13 +404,15 @@ namespace Velsavex.DiskMeter {
 				int x = (int)userReg.GetValue("X");
 				int y = (int)userReg.GetValue("Y");
 				this.Location     = new Point(x,y);
-				this.Height       = (int)userReg.GetValue("Height");
-				this.Width        = (int)userReg.GetValue("Width");
+				// The frame comes before the size: a border changed later may keep the client size
+				// and so change the stored outer size.
 				if ((string)userReg.GetValue("DisplayForm") == "True"){
 					IsDisplayForm   = true;
 				} else if ((string)userReg.GetValue("DisplayForm") == "False"){
 					IsDisplayForm   = false;
 				}
+				this.Height       = (int)userReg.GetValue("Height");
+				this.Width        = (int)userReg.GetValue("Width");
 				if ((string)userReg.GetValue("AlwaysTop") == "True"){
 					IsAlwaysTop   = true;
 				} else if ((string)userReg.GetValue("AlwaysTop") == "False"){
