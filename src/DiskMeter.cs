@@ -21,7 +21,7 @@ namespace Velsavex.DiskMeter {
 		const double pai         =    3.14159265358979323846;	// 円周率
 	
 		// 扱い注意!!
-		static float meterRead = 0;
+		float meterRead = 0;
 	
 		private System.ComponentModel.IContainer components;
 		private bool fillBack;

@@ -146,12 +146,12 @@ namespace Velsavex.DiskMeter.Tests {
 			PerformanceCounter total = new PerformanceCounter("LogicalDisk", "Disk Transfers/sec", "_Total", false);
 			DiskMeterForm form = Start();
 			Draw(form);
-			float idle = (float)Field(typeof(DiskMeter), "meterRead");
+			float idle = (float)Field(Meter(form), "meterRead");
 
 			total.IncrementBy(1000);
 			Thread.Sleep(200);
 			Draw(form);
-			float busy = (float)Field(typeof(DiskMeter), "meterRead");
+			float busy = (float)Field(Meter(form), "meterRead");
 			float fullScale = (float)Field(typeof(DiskMeterForm), "maxVal");
 			Thread.Sleep(200);
 			Draw(form);
@@ -159,7 +159,7 @@ namespace Velsavex.DiskMeter.Tests {
 			// A reading over full scale becomes full scale, and the needle goes a tenth of the way.
 			Assert.True(fullScale > 100, fullScale.ToString());
 			Assert.Equal(idle + (100 - idle) / 10, busy, 3);
-			Assert.True((float)Field(typeof(DiskMeter), "meterRead") < busy);
+			Assert.True((float)Field(Meter(form), "meterRead") < busy);
 			Assert.Equal(fullScale, (float)Field(typeof(DiskMeterForm), "maxVal"));
 		}
 
