@@ -70,6 +70,12 @@ namespace Velsavex.DiskMeter {
 			if( disposing ) {
 				if( components != null) 
 					components.Dispose();
+				normalBrush.Dispose();
+				warningBrush.Dispose();
+				fatalBrush.Dispose();
+				handBrush.Dispose();
+				numberBrush.Dispose();
+				backgroundBrush.Dispose();
 			}
 			base.Dispose( disposing );
 		}
@@ -85,6 +91,7 @@ namespace Velsavex.DiskMeter {
 		public Color NormalColor {
 			set {
 				normalColor = value;
+				normalBrush.Dispose();
 				normalBrush = new SolidBrush(value);
 			}
 			get { return normalColor; }
@@ -93,6 +100,7 @@ namespace Velsavex.DiskMeter {
 		public Color WarningColor {
 			set {
 				warningColor = value;
+				warningBrush.Dispose();
 				warningBrush = new SolidBrush(value);
 			}
 			get { return warningColor; }
@@ -101,6 +109,7 @@ namespace Velsavex.DiskMeter {
 		public Color FatalColor {
 			set {
 				fatalColor = value;
+				fatalBrush.Dispose();
 				fatalBrush = new SolidBrush(value);
 			}
 			get { return fatalColor; }
@@ -109,6 +118,7 @@ namespace Velsavex.DiskMeter {
 		public Color NumberColor {
 			set {
 				numberColor = value;
+				numberBrush.Dispose();
 				numberBrush = new SolidBrush(value);
 			}
 			get { return numberColor; }
@@ -117,6 +127,7 @@ namespace Velsavex.DiskMeter {
 		public Color HandColor {
 			set {
 				handColor = value;
+				handBrush.Dispose();
 				handBrush = new SolidBrush(value);
 			}
 			get { return handColor; }
@@ -125,6 +136,7 @@ namespace Velsavex.DiskMeter {
 		public Color BackgroundColor {
 			set {
 				backgroundColor = value;
+				backgroundBrush.Dispose();
 				backgroundBrush = new SolidBrush(value);
 			}
 			get { return backgroundColor; }
@@ -151,7 +163,9 @@ namespace Velsavex.DiskMeter {
 				g.FillPie(backgroundBrush,-r-4,-r-4,2 * r+8,2 * r+8,(float)(startAngle),(float)totalAngle);	
 				// The pie leaves an 80 degree gap; this triangle from the centre to the pie's two
 				// ends closes it with a straight edge.
-				g.FillPath(backgroundBrush,GetTrianglePath());
+				using (GraphicsPath triangle = GetTrianglePath()) {
+					g.FillPath(backgroundBrush,triangle);
+				}
 			}
 		}
 
@@ -222,6 +236,7 @@ namespace Velsavex.DiskMeter {
 	
 			// 回転状態を復帰
 			g.Restore(state);
+			font.Dispose();
 		}
 
 		//---------------------------------
