@@ -195,10 +195,10 @@ namespace Velsavex.DiskMeter {
 			this.Text = "Disk Meter";
 			this.TopMost = true;
 			this.TransparencyKey = System.Drawing.Color.DimGray;
-			this.Resize += new System.EventHandler(this.Form1_Resize);
+			this.Resize += new System.EventHandler(this.DiskMeterForm_Resize);
 			this.Closing += new System.ComponentModel.CancelEventHandler(this.DiskMeterForm_Closing);
-			this.Load += new System.EventHandler(this.Form1_Load);
-			this.Paint += new System.Windows.Forms.PaintEventHandler(this.pictureBox1_Paint);
+			this.Load += new System.EventHandler(this.DiskMeterForm_Load);
+			this.Paint += new System.Windows.Forms.PaintEventHandler(this.DiskMeterForm_Paint);
 			((System.ComponentModel.ISupportInitialize)(this.performanceCounter1)).EndInit();
 
 		}
@@ -239,7 +239,7 @@ namespace Velsavex.DiskMeter {
 		}
 
 
-		private void pictureBox1_Paint(object sender, System.Windows.Forms.PaintEventArgs e) {
+		private void DiskMeterForm_Paint(object sender, System.Windows.Forms.PaintEventArgs e) {
 			paintAll(e.Graphics);
 		}
 
@@ -280,7 +280,7 @@ namespace Velsavex.DiskMeter {
 			this.Invalidate();
 		}
 
-		private void Form1_Load(object sender, System.EventArgs e) {
+		private void DiskMeterForm_Load(object sender, System.EventArgs e) {
 			// Stored colours and fill are loaded before the fill menu check is synced to them.
 			diskMeter.LoadDiskstate();
 			menuItemFillBack.Checked = diskMeter.FillBack;
@@ -295,7 +295,7 @@ namespace Velsavex.DiskMeter {
 			diskMeter.Save();
 		}
 
-		private void Form1_Resize(object sender, System.EventArgs e) {
+		private void DiskMeterForm_Resize(object sender, System.EventArgs e) {
 			// While minimised the timer stops, so the counter is not sampled and nothing is drawn.
 			if (this.WindowState != FormWindowState.Minimized) {
 				diskMeter.Recalculate(this.ClientSize.Width,this.ClientSize.Height);
