@@ -16,7 +16,7 @@ namespace Velsavex.DiskMeter {
 		private System.Windows.Forms.MenuItem menuItemExit;
 		private System.Windows.Forms.MenuItem menuItemAlwaysTop;
 		private System.Windows.Forms.MenuItem menuItemAbout;
-		private System.Windows.Forms.MenuItem menuItem1;
+		private System.Windows.Forms.MenuItem menuItemColor;
 		private System.Windows.Forms.ColorDialog colorDialog1;
 		private System.Windows.Forms.MenuItem menuItemNormalCol;
 		private System.Windows.Forms.MenuItem menuItemWarningCol;
@@ -69,7 +69,7 @@ namespace Velsavex.DiskMeter {
 			this.menuItemDisplayFrame = new System.Windows.Forms.MenuItem();
 			this.menuItemFillBack = new System.Windows.Forms.MenuItem();
 			this.menuItemAlwaysTop = new System.Windows.Forms.MenuItem();
-			this.menuItem1 = new System.Windows.Forms.MenuItem();
+			this.menuItemColor = new System.Windows.Forms.MenuItem();
 			this.menuItemNormalCol = new System.Windows.Forms.MenuItem();
 			this.menuItemWarningCol = new System.Windows.Forms.MenuItem();
 			this.menuItemFatalCol = new System.Windows.Forms.MenuItem();
@@ -89,7 +89,7 @@ namespace Velsavex.DiskMeter {
 																						 this.menuItemDisplayFrame,
 																						 this.menuItemFillBack,
 																						 this.menuItemAlwaysTop,
-																						 this.menuItem1,
+																						 this.menuItemColor,
 																						 this.menuItemAbout,
 																						 this.menuItemExit});
 			// 
@@ -114,17 +114,17 @@ namespace Velsavex.DiskMeter {
 			this.menuItemAlwaysTop.Text = "Always Top";
 			this.menuItemAlwaysTop.Click += new System.EventHandler(this.menuItemAlwaysTop_Click);
 			// 
-			// menuItem1
+			// menuItemColor
 			// 
-			this.menuItem1.Index = 3;
-			this.menuItem1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+			this.menuItemColor.Index = 3;
+			this.menuItemColor.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																					  this.menuItemNormalCol,
 																					  this.menuItemWarningCol,
 																					  this.menuItemFatalCol,
 																					  this.menuItemHandCol,
 																					  this.menuItemNumber,
 																					  this.menuItemBackgroundCol});
-			this.menuItem1.Text = "Color";
+			this.menuItemColor.Text = "Color";
 			// 
 			// menuItemNormalCol
 			// 
