@@ -385,9 +385,9 @@ namespace Velsavex.DiskMeter {
 		}
 		private void SaveWindowState () {
 			userReg.SetValue("WindowState",(int)this.WindowState);
-			// Bounds, frame and topmost are saved only in the normal state (0), so closing while
+			// Bounds, frame and topmost are saved only in the normal state, so closing while
 			// minimised or maximised keeps the last normal bounds.
-			if ((int)this.WindowState == 0) {
+			if (this.WindowState == FormWindowState.Normal) {
 				userReg.SetValue("X",this.Location.X);
 				userReg.SetValue("Y",this.Location.Y);
 				userReg.SetValue("Height",this.Height);
