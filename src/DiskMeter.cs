@@ -18,7 +18,6 @@ namespace Velsavex.DiskMeter {
 		const double startAngle  = -140.0;		// 目玉開始角度(度)
 		const double endAngle    =  140.0;		// 目玉終了角度(度)
 		const double totalAngle  =  280.0;		// 目玉角度範囲(度)
-		const double pai         =    3.14159265358979323846;	// 円周率
 	
 		// 扱い注意!!
 		float meterRead = 0;
@@ -222,8 +221,8 @@ namespace Velsavex.DiskMeter {
 				SizeF  size   = g.MeasureString(i.ToString(),font); // サイズ取得
 				// Labels sit at 70% of the radius; sin and cos of an angle measured from the top
 				// give x and y, then half the text size is subtracted to centre it.
-				double x = r*0.7F*Math.Sin(pai*angle/180.0); 
-				double y = -r*0.7F*Math.Cos(pai*angle/180.0);
+				double x = r*0.7F*Math.Sin(Math.PI*angle/180.0); 
+				double y = -r*0.7F*Math.Cos(Math.PI*angle/180.0);
 				x -= size.Width  / 2.0F;
 				y -= size.Height / 2.0F;
 				g.DrawString(i.ToString(), font, numberBrush, (float)x, (float)y);
